@@ -1,0 +1,161 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+using DShowNET;
+
+namespace DShowNET.Device
+{
+  public class DsCam
+  {
+		/// <summary>
+		/// Gets the available video input cameras
+		/// </summary>
+    public static System.Collections.Generic.List<DsCamera> GetAvailableCameras()
+    {
+      // Look up all the video input devices
+      ArrayList devices;
+      DsDev.GetDevicesOfCat(FilterCategory.VideoInputDevice, out devices);
+      // Get informations about devices
+      var cameras = new System.Collections.Generic.List<DsCamera>();
+      // With no devices found, an empty list is returned rather than null.
+      if (devices != null)
+      {
+        foreach (DsDevice dev in devices)
+        {
+          // Any failure to read one camera drops only that camera, so the list holds just the
+          // devices whose formats were read.
+          try
+          {
+            cameras.Add(new DsCamera(dev));
+          }
+          catch (Exception) { }
+        }
+      }
+
+      return cameras;
+    }
+  }
+
+  /// <summary>
+  /// Utility class to manage camera capabilities
+  /// </summary>
+  public class DsCamera : DsDevice
+  {
+    #region class members
+    /// <summary>
+    /// Holds Capabilities information on pins and supported formats
+    /// </summary>
+    VideoStreamConfigCaps[] configCaps;
+
+    /// <summary>
+    /// Camera capabilities
+    /// </summary>
+    public VideoStreamConfigCaps[] ConfigCaps
+    {
+      get { return configCaps; }
+      set { configCaps = value; }
+    }
+
+    #endregion
+
+    #region constructor
+    /// <summary>
+    /// Initializes a new instance of the <see cref="DsCamera"/> class.
+    /// </summary>
+    public DsCamera()
+      : base() { }
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="DsCamera"/> class from a basic video input device.
+    /// </summary>
+    /// <param name="dev">Basic video input device</param>
+    public DsCamera(DsDevice dev)
+    {
+      this.Mon = dev.Mon;
+      this.Name = dev.Name;
+
+      // A camera whose formats cannot be loaded is never built half-filled; the constructor throws
+      // instead.
+      if (!LoadConfigs())
+        throw new Exception("Can't get camera informations");
+    }
+    #endregion
+
+    #region class methods
+    /// <summary>
+    /// Loads the configs (resolutions and fps) for a capture camera
+    /// </summary>
+    protected bool LoadConfigs()
+    {
+      if (Mon == null)
+        return false;
+
+      // Get the IBaseFilter on the video input device
+      IBaseFilter capFilter = null;
+      object o;
+
+      // This is the DirectShow interface ID of IBaseFilter, which BindToObject needs to return the
+      // filter object for this moniker.
+      Guid IID_IBaseFilter = new Guid("56a86895-0ad4-11ce-b03a-0020af0ba770");
+      Mon.BindToObject(null, null, ref IID_IBaseFilter, out o);
+
+      capFilter = o as IBaseFilter;
+      if (capFilter == null)
+        return false;
+
+      // Look up the capture device's output pin
+      IEnumPins capoutputpins;
+      capFilter.EnumPins(out capoutputpins);
+      IPin[] pin = new IPin[1];
+      int fetched;
+      // Only the first pin the enumerator returns is read; its formats are taken to describe the
+      // whole camera.
+      capoutputpins.Next(1, pin, out fetched);
+      if (pin == null || pin.Length == 0)
+        return false;
+
+      // Look up the capture device's stream config interface on that pin
+      IAMStreamConfig isamc = pin[0] as IAMStreamConfig;
+      if (isamc == null)
+        return false;
+
+      int count, size;
+      AMMediaType mt = null;
+
+      isamc.GetNumberOfCapabilities(out count, out size);
+
+      configCaps = new VideoStreamConfigCaps[count];
+      for (int i = 0; i < count; i++)
+      {
+        // GetNumberOfCapabilities reports the byte size of each capability block, so the buffer is
+        // sized from that rather than from the managed struct.
+        IntPtr pscc = Marshal.AllocHGlobal(size);
+        try
+        {
+          isamc.GetStreamCaps(i, out mt, pscc);
+
+          // The block is copied into a managed struct before the finally frees the unmanaged
+          // buffer, so the stored entry never points at released memory.
+          VideoStreamConfigCaps c = (VideoStreamConfigCaps)Marshal.PtrToStructure(pscc, typeof(VideoStreamConfigCaps));
+
+          configCaps[i] = c;
+        }
+        finally
+        {
+          Marshal.FreeHGlobal(pscc);
+        }
+      }
+      return true;
+    }
+
+    /// <summary>
+    /// Returns a <see cref="System.String"/> that represents the camera as a String.
+    /// </summary>
+    /// <returns>string that contains reprensentation of the DsCamera instance</returns>
+    public override string ToString()
+    {
+      return Name;
+    }
+    #endregion
+  }
+}
