@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 using DShowNET;
 
 namespace DShowNET.Device
@@ -157,5 +159,81 @@ namespace DShowNET.Device
       return Name;
     }
     #endregion
+  }
+
+  /// <summary>
+  /// Lists the devices of a category through the system device enumerator
+  /// </summary>
+  public class DsDev
+  {
+    public static bool GetDevicesOfCat(Guid cat, out ArrayList devs)
+    {
+      List<DsDevice> list = null;
+      bool found = GetDevicesOfCat(cat, ref list);
+      devs = found ? new ArrayList(list) : null;
+      return found;
+    }
+
+    /// <summary>
+    /// Fills devs with the category's devices, each named by its FriendlyName; false when there
+    /// is none.
+    /// </summary>
+    public static bool GetDevicesOfCat(Guid cat, ref List<DsDevice> devs)
+    {
+      devs = null;
+      object comObj = null;
+      try
+      {
+        Type srvType = Type.GetTypeFromCLSID(Clsid.SystemDeviceEnum);
+        if (srvType == null)
+          throw new NotImplementedException("System Device Enumerator");
+        comObj = Activator.CreateInstance(srvType);
+
+        IEnumMoniker enumMon;
+        int hr = ((ICreateDevEnum)comObj).CreateClassEnumerator(ref cat, out enumMon, 0);
+        // S_FALSE, with no enumerator, when the category has no device
+        if (hr != 0)
+          return false;
+
+        devs = new List<DsDevice>();
+        IMoniker[] mon = new IMoniker[1];
+        while (enumMon.Next(1, mon, IntPtr.Zero) == 0)
+          devs.Add(new DsDevice() { Mon = mon[0], Name = GetFriendlyName(mon[0]) });
+        return devs.Count > 0;
+      }
+      finally
+      {
+        if (comObj != null)
+          Marshal.ReleaseComObject(comObj);
+      }
+    }
+
+    private static string GetFriendlyName(IMoniker mon)
+    {
+      object bagObj;
+      Guid bagId = typeof(IPropertyBag).GUID;
+      mon.BindToStorage(null, null, ref bagId, out bagObj);
+      object val;
+      int hr = ((IPropertyBag)bagObj).Read("FriendlyName", out val, IntPtr.Zero);
+      return hr == 0 ? val as string : null;
+    }
+  }
+
+  /// <summary>
+  /// A device of the system device enumerator: its moniker and its name
+  /// </summary>
+  public class DsDevice : IDisposable
+  {
+    public IMoniker Mon;
+    public string Name;
+
+    public DsDevice() { }
+
+    public void Dispose()
+    {
+      if (Mon != null)
+        Marshal.ReleaseComObject(Mon);
+      Mon = null;
+    }
   }
 }
