@@ -88,7 +88,7 @@ namespace Produire.DirectShow {
 		/// デストラクタ
 		/// </summary>
 		~DSCapture() {
-			Close();
+			CloseInterfaces();
 		}
 
 

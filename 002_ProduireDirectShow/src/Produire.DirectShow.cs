@@ -59,7 +59,7 @@ namespace Produire.DirectShow {
 		[自分("を")]
 		public void 停止() { if (dsCapture1 == null) return; dsCapture1.Stop(); }
 
-		public int カメラ番号 { get => videoNum; set => videoNum = value; }
+		public int カメラ番号 { get => videoNum; set { videoNum = value; Init(); } }
 
 		/// <summary>
 		/// The video window does not follow the panel by itself; each size change must push the new
