@@ -18,14 +18,20 @@ public class DialogAndPlayerTests
   public void SettingsDialogShowsTheCapturePinsPage()
   {
     using (DirectShowカメラ camera = new DirectShowカメラ())
+    {
+      camera.開始();
       Assert.Contains("objects=1 pages={6a2c4a54-9e0b-4f7e-8d51-3c1d2b0e7a01}", NativeOutput(camera.設定を表示する));
+    }
   }
 
   [Fact]
   public void DetailDialogShowsTheFiltersPage()
   {
     using (DirectShowカメラ camera = new DirectShowカメラ())
+    {
+      camera.開始();
       Assert.Contains("objects=1 pages={6a2c4a54-9e0b-4f7e-8d51-3c1d2b0e7a02}", NativeOutput(camera.詳細設定を表示する));
+    }
   }
 
   [Fact]

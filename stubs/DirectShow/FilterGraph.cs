@@ -28,7 +28,7 @@ namespace DirectShow
       return Com.S_OK;
     }
 
-    /// <summary>A file that exists gets a source and the graph's video renderer.</summary>
+    /// <summary>A file that exists gets a source, rendered by the graph's video window with no picture to show.</summary>
     public int RenderFile(string lpcwstrFile, string lpcwstrPlayList)
     {
       if (!File.Exists(lpcwstrFile))
