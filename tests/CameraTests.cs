@@ -95,9 +95,7 @@ public class CameraTests
   [Fact]
   public void DisposingTheControlReleasesItsGraph()
   {
-    GC.Collect();
-    GC.WaitForPendingFinalizers();
-    int live = Com.Live;
+    int live = Live();
     DirectShowカメラ camera = new DirectShowカメラ();
     camera.開始();
     Assert.True(Com.Live > live);
@@ -112,6 +110,14 @@ public class CameraTests
     using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\DirectX"))
       key.SetValue("Version", "4.08.00.0400");
     Assert.Throws<InvalidOperationException>(() => new DirectShowカメラ());
+  }
+
+  /// <summary>The stand-in objects still held, once the wrappers that nobody holds are gone.</summary>
+  internal static int Live()
+  {
+    GC.Collect();
+    GC.WaitForPendingFinalizers();
+    return Com.Live;
   }
 
   /// <summary>The preview's frame a little later.</summary>

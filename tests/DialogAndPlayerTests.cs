@@ -42,7 +42,7 @@ public class DialogAndPlayerTests
     {
       Panel panel = new Panel();
       form.Controls.Add(panel);
-      int live = Com.Live;
+      int live = CameraTests.Live();
       DSPlayer player = new DSPlayer(panel);
       Assert.True(player.IsActive);
       player.Open(file);
