@@ -227,8 +227,6 @@ namespace DShowNET.Device
     public IMoniker Mon;
     public string Name;
 
-    public DsDevice() { }
-
     public void Dispose()
     {
       if (Mon != null)
