@@ -89,7 +89,7 @@ namespace DirectShow
       {
         Guid = FormatType.VideoInfo, InputSize = size, MinOutputSize = size, MaxOutputSize = size,
         MinFrameInterval = Camera.FrameInterval, MaxFrameInterval = Camera.FrameInterval,
-        MinBitsPerSecond = Camera.ImageSize * 8 * 30, MaxBitsPerSecond = Camera.ImageSize * 8 * 30
+        MinBitsPerSecond = Camera.BitsPerSecond, MaxBitsPerSecond = Camera.BitsPerSecond
       }, pSCC, false);
       return Com.S_OK;
     }
