@@ -81,27 +81,43 @@ public class CameraTests
     }
   }
 
-  [Fact]
-  public void ACameraTooSmallToCaptureGivesNoPicture()
+  [Theory]
+  [InlineData("Tiny=16x16")]
+  [InlineData("Odd width=322x240")]
+  public void ACameraThatCannotBeCapturedGivesNoPicture(string cameras)
   {
-    Environment.SetEnvironmentVariable("DSHOW_CAMERAS", "Tiny=16x16");
-    using (DirectShowカメラ camera = new DirectShowカメラ())
+    Environment.SetEnvironmentVariable("DSHOW_CAMERAS", cameras);
+    Image picture = new Bitmap(1, 1);
+    Thread host = new Thread(() =>
     {
-      camera.開始();
-      Assert.Null(camera.撮影する());
-    }
+      using (DirectShowカメラ camera = new DirectShowカメラ())
+      {
+        camera.開始();
+        picture = camera.撮影する();
+      }
+    }) { IsBackground = true };
+    host.Start();
+    Assert.True(host.Join(10000), "撮影する never returned");
+    Assert.Null(picture);
   }
 
-  [Fact]
-  public void DisposingTheControlReleasesItsGraph()
+  [Theory]
+  [InlineData(true)]
+  [InlineData(false)]
+  public void DisposingTheControlReleasesItsGraph(bool throughIDisposable)
   {
     int live = Live();
     DirectShowカメラ camera = new DirectShowカメラ();
+    Control panel = camera.Controls[0];
     camera.開始();
     Assert.True(Com.Live > live);
-    ((IDisposable)camera).Dispose();
+    if (throughIDisposable)
+      ((IDisposable)camera).Dispose();
+    else
+      camera.Dispose();
     Assert.Equal(live, Com.Live);
-    Assert.Empty(camera.Controls[0].Controls);
+    Assert.Empty(panel.Controls);
+    Assert.True(camera.IsDisposed);
   }
 
   [Fact]

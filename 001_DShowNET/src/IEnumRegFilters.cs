@@ -17,14 +17,14 @@ namespace DShowNET
     /// </summary>
     [ PreserveSig]
     int Next(
-      [In] ulong cFilters,
+      [In] uint cFilters,
       [Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex=0)]
       IntPtr[] apRegFilter,
-      out ulong pcFetched);
+      out uint pcFetched);
 
     [ PreserveSig]
     int Skip(
-      [In] ulong cFilters);
+      [In] uint cFilters);
 
     [ PreserveSig]
     int Reset();

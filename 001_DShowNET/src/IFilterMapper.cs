@@ -19,7 +19,7 @@ namespace DShowNET
     int RegisterFilter
       ([In]Guid clsid,
       [In, MarshalAs(UnmanagedType.LPWStr)]string Name,
-      [In] ulong dwMerit);
+      [In] uint dwMerit);
 
     /// <summary>
     /// MRId is produced here and is the value UnregisterFilterInstance takes later.
@@ -68,7 +68,7 @@ namespace DShowNET
     [PreserveSig]
     int EnumMatchingFilters(
       out IEnumRegFilters ppEnum,
-      [In] ulong dwMerit,
+      [In] uint dwMerit,
       [In]bool bInputNeeded,
       [In]Guid clsInMaj,
       [In]Guid clsInSub,

@@ -78,8 +78,7 @@ namespace Produire.DirectShow {
 			// remain null.
 			if (device==null) return;
 
-			InitVideo(device.Mon);
-			isActive = true;
+			isActive = InitVideo(device.Mon);
 		}
 
 
@@ -96,7 +95,7 @@ namespace Produire.DirectShow {
 		/// <summary>
 		/// デバイスのMonikerを引数としてビデオキャプチャを設定する
 		/// </summary>
-		private void InitVideo(IMoniker moniker) {
+		private bool InitVideo(IMoniker moniker) {
       // デバイスオブジェクトを作成する
       helper.CreateCaptureDevice(moniker);
 
@@ -107,7 +106,7 @@ namespace Produire.DirectShow {
       SetupGraph();
 
       // 出力先ビデオウィンドウを決める
-      SetupVideoWindow();
+      return SetupVideoWindow();
     }
 
 
@@ -358,8 +357,10 @@ namespace Produire.DirectShow {
 			int height = videoInfoHeader.BmiHeader.Height;
 			// Width must be a multiple of 4 so each RGB24 row (width*3 bytes) is already 4-byte
 			// aligned with no padding, e.g. 640*3 = 1920.
-			if ((width & 3) != 0 || width < 32 || width > 4096 || height < 32 || height > 4096)
+			if ((width & 3) != 0 || width < 32 || width > 4096 || height < 32 || height > 4096) {
+				isStilled = true;
 				return;
+			}
 
       // ビットマップを色形式を合わせて作成する
       int strd = width * 3;

@@ -12,6 +12,9 @@ partial class DirectShowカメラ {
         if (disposing && (components != null)) {
             components.Dispose();
         }
+        if (disposing) {
+            dsCapture1.CloseInterfaces();
+        }
         base.Dispose(disposing);
     }
 

@@ -71,7 +71,7 @@ namespace Produire.DirectShow {
 		}
 
     void IDisposable.Dispose() {
-      this.dsCapture1.CloseInterfaces();
+      this.Dispose();
     }
   }
 }

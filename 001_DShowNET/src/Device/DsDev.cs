@@ -139,6 +139,8 @@ namespace DShowNET.Device
           // The block is copied into a managed struct before the finally frees the unmanaged
           // buffer, so the stored entry never points at released memory.
           VideoStreamConfigCaps c = (VideoStreamConfigCaps)Marshal.PtrToStructure(pscc, typeof(VideoStreamConfigCaps));
+          if (mt != null)
+            Marshal.FreeCoTaskMem(mt.formatPtr);
 
           configCaps[i] = c;
         }
