@@ -122,8 +122,7 @@ namespace Produire.DirectShow {
 			Type comType = Type.GetTypeFromCLSID(Clsid.SampleGrabber);
 			if (comType == null)
 				throw new NotImplementedException("DirectShowのSampleGrabberオブジェクトが作成できません．");
-			object comObj = Activator.CreateInstance(comType);
-			sampleGrabber = (ISampleGrabber)comObj;
+			sampleGrabber = (ISampleGrabber)Activator.CreateInstance(comType);
 
 			// 各インターフェイスの取得
 			mediaControl = (IMediaControl)helper.GraphBuilder;
@@ -363,18 +362,18 @@ namespace Produire.DirectShow {
 			}
 
       // ビットマップを色形式を合わせて作成する
-      int strd = width * 3;
+      int stride = width * 3;
       GCHandle pinnedArray = GCHandle.Alloc(frameArray, GCHandleType.Pinned);
       long scan0 = (long)pinnedArray.AddrOfPinnedObject();
       // DIB rows are stored bottom-up, so scan0 points at the last row and a negative stride walks
       // upward; e.g. 640x480 gives offset 479*1920.
-      scan0 += (height - 1) * strd;
-      Bitmap mBitmap1 = new Bitmap(width, height, -strd,
+      scan0 += (height - 1) * stride;
+      Bitmap pinnedBitmap = new Bitmap(width, height, -stride,
         PixelFormat.Format24bppRgb, (IntPtr)scan0);
       // Copies the pixels so the result no longer depends on the pinned array, which is freed
       // next.
-      capturedBitmap = new Bitmap(mBitmap1);
-      mBitmap1.Dispose();
+      capturedBitmap = new Bitmap(pinnedBitmap);
+      pinnedBitmap.Dispose();
 
       pinnedArray.Free();
       // Dropping the array makes the next Still allocate a fresh one sized from the header.

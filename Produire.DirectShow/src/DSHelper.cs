@@ -126,7 +126,7 @@ namespace Produire.DirectShow {
         // Any non-zero result, including success codes other than S_OK, is treated as failure.
         if (hr != 0) Marshal.ThrowExceptionForHR(hr);
 
-        object deviceObj = (object)specifyPropertyPages;
+        object deviceObj = specifyPropertyPages;
 
         // Display the graph's property page
         hr = OleCreatePropertyFrame(whandle, 30, 30, null,
@@ -170,13 +170,11 @@ ref object ppUnk, int cPages, IntPtr pPageClsID, int lcid, int dwReserved, IntPt
       // GetTypeFromCLSID returns null for an unknown class id only when not asked to throw.
       if (comType == null)
         throw new NotImplementedException("DirectShowのFiterGraphオブジェクトが作成できません．");
-      object comObj = Activator.CreateInstance(comType);
-      graphBuilder = (IGraphBuilder)comObj;
+      graphBuilder = (IGraphBuilder)Activator.CreateInstance(comType);
 
       // キャプチャグラフビルダーの取得
       comType = Type.GetTypeFromCLSID(Clsid.CaptureGraphBuilder2);
-      comObj = Activator.CreateInstance(comType);
-      captureGraphBuilder = (ICaptureGraphBuilder2)comObj;
+      captureGraphBuilder = (ICaptureGraphBuilder2)Activator.CreateInstance(comType);
     }
 
     /// <summary>

@@ -38,10 +38,10 @@ namespace Produire.DirectShow {
 			GetInterfaces();
 
 			int hr = mediaControl.Run();
-			int c;
+			int evCode;
 			// Waits up to one second for the empty graph to report completion before the result of
 			// Run is checked.
-			mediaEvent.WaitForCompletion(1000, out c);
+			mediaEvent.WaitForCompletion(1000, out evCode);
 			if (hr < 0) { Marshal.ThrowExceptionForHR(hr); return; }
 
 			isActive = true;

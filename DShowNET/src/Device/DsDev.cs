@@ -96,9 +96,9 @@ namespace DShowNET.Device
       IBaseFilter capFilter = null;
       object o;
 
-      // This is the DirectShow interface ID of IBaseFilter, which BindToObject needs to return the
-      // filter object for this moniker.
-      Guid IID_IBaseFilter = new Guid("56a86895-0ad4-11ce-b03a-0020af0ba770");
+      // BindToObject needs the interface ID of IBaseFilter to return the filter object for this
+      // moniker.
+      Guid IID_IBaseFilter = typeof(IBaseFilter).GUID;
       Mon.BindToObject(null, null, ref IID_IBaseFilter, out o);
 
       capFilter = o as IBaseFilter;
@@ -138,11 +138,9 @@ namespace DShowNET.Device
 
           // The block is copied into a managed struct before the finally frees the unmanaged
           // buffer, so the stored entry never points at released memory.
-          VideoStreamConfigCaps c = (VideoStreamConfigCaps)Marshal.PtrToStructure(pscc, typeof(VideoStreamConfigCaps));
+          configCaps[i] = (VideoStreamConfigCaps)Marshal.PtrToStructure(pscc, typeof(VideoStreamConfigCaps));
           if (mt != null)
             Marshal.FreeCoTaskMem(mt.formatPtr);
-
-          configCaps[i] = c;
         }
         finally
         {

@@ -204,7 +204,7 @@ namespace DShowNET.LEAD
 
 		[PreserveSig]
 		int get_OnSourceMinimize(
-			out SourceMinimizeConstants _pOnSourceMinimize );
+			out SourceMinimizeConstants pOnSourceMinimize );
 		
 		[PreserveSig]
 		int put_OnSourceMinimize(
